@@ -78,7 +78,7 @@ namespace SelraVia.ViewModels
 
             if (Connectivity.NetworkAccess == NetworkAccess.None)
             {
-                await DialogService.DisplayAlertAsync("No internect connection", "Please make sure you have internet connection and try again.", "");
+                await DialogService.DisplayAlertAsync("No internect connection", "Please make sure you have internet connection and try again.", "OK");
                 return;
             }
 
@@ -168,7 +168,7 @@ namespace SelraVia.ViewModels
                 LoginService loginService = new LoginService();
                 await loginService.LogoutAsync();
 
-                await Shell.Current.GoToAsync($"//{nameof(Views.Login.LoginPage)}");
+                await Shell.Current.GoToAsync($"//{nameof(Views.LoginPage)}");
                 DialogService.ShowToast("Password changed successfully.", TimeSpan.FromSeconds(4));
 
             }

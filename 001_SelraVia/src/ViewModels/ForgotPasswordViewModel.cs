@@ -44,7 +44,7 @@ namespace SelraVia.ViewModels
 
         private async Task BackToLoginAction()
         {
-            await Shell.Current.GoToAsync($"//{nameof(Views.Login.LoginPage)}");
+            await Shell.Current.GoToAsync($"//{nameof(Views.LoginPage)}");
         }
 
         private async void ForgotPassworAsync()
@@ -90,7 +90,7 @@ namespace SelraVia.ViewModels
                 else if (response.IsSuccessStatusCode && result.Contains("@"))
                 {
                     await DialogService.DisplayAlertAsync("", result, "OK");
-                    await Shell.Current.GoToAsync($"//{nameof(Views.Login.LoginPage)}");
+                    await Shell.Current.GoToAsync($"//{nameof(Views.LoginPage)}");
                 }
                 else
                 {

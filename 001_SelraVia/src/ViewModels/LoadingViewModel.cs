@@ -1,6 +1,6 @@
 using SelraVia.Services;
 using SelraVia.Services.Routing;
-using SelraVia.Views.Login;
+using SelraVia.Views;
 using System;
 using Splat;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ namespace SelraVia.ViewModels
     using System;
     using System.Linq;
     using System.Windows.Input;
-    using SelraVia.Common;
     using SelraVia.Constants;
     using SelraVia.Models;
     using SelraVia.Services;

@@ -6,7 +6,6 @@ namespace SelraVia.ViewModels
     using System.Text.RegularExpressions;
     using System.Web;
     using System.Windows.Input;
-    using SelraVia.Common;
     using SelraVia.Enum;
     using SelraVia.IServices;
     using SelraVia.Models;

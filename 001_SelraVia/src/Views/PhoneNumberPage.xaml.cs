@@ -1,4 +1,5 @@
 using SelraVia.ViewModels;
+using Splat;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
