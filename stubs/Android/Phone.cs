@@ -411,6 +411,11 @@ namespace Android.Emulator
                     page.SendAppearing();
                 }
             }
+            if (application.MainPage is Shell shell && shell.FlyoutIsPresented && FlyoutBehaviorOf(page) != FlyoutBehavior.Flyout)
+            {
+                // The drawer closes where the page has no menu.
+                shell.SetValueFromRenderer(Shell.FlyoutIsPresentedProperty, false);
+            }
             if (((application.MainPage as Shell)?.FlyoutIsPresented == true) != flyoutShown)
             {
                 flyoutShown = !flyoutShown;

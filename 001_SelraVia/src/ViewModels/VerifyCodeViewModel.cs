@@ -112,6 +112,8 @@ namespace SelraVia.ViewModels
         private void CancelVerification()
         {
             StopTimer();
+            // The page is left, so its code SMS must not sign in from it any more.
+            MessagingCenter.Unsubscribe<object, string>(this, Events.SmsRecieved.ToString());
             Shell.Current.GoToAsync("..");
         }
 
