@@ -19,7 +19,12 @@ namespace SelraVia.Tests
     internal static class TestPhone
     {
         private static readonly StringWriter ServerLog = new StringWriter();
-        private static readonly SignInServer.SignInServer Server = StartServer();
+        private static readonly SignInServer.SignInServer Service = StartServer();
+
+        /// <summary>
+        /// The service's base address, which SELRAVIA_SERVER points the app at.
+        /// </summary>
+        public static string Server => Service.BaseAddress;
 
         public static Phone Start(string folder = null)
         {
@@ -35,7 +40,7 @@ namespace SelraVia.Tests
 
         public static void AddAccount(string username, string password)
         {
-            Server.AddAccount(username, password, username + "@example.com");
+            Service.AddAccount(username, password, username + "@example.com");
         }
 
         /// <summary>
