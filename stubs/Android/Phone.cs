@@ -404,6 +404,7 @@ namespace Android.Emulator
             {
                 shownPage?.SendDisappearing();
                 shownPage = page;
+                flyoutShown = DrawerOpen();
                 ShowWhole();
                 if (page != null)
                 {
@@ -411,12 +412,7 @@ namespace Android.Emulator
                     page.SendAppearing();
                 }
             }
-            if (application.MainPage is Shell shell && shell.FlyoutIsPresented && FlyoutBehaviorOf(page) != FlyoutBehavior.Flyout)
-            {
-                // The drawer closes where the page has no menu.
-                shell.SetValueFromRenderer(Shell.FlyoutIsPresentedProperty, false);
-            }
-            if (((application.MainPage as Shell)?.FlyoutIsPresented == true) != flyoutShown)
+            if (DrawerOpen() != flyoutShown)
             {
                 flyoutShown = !flyoutShown;
                 ShowWhole();
@@ -429,6 +425,23 @@ namespace Android.Emulator
                 Print(line);
             }
             shownLines = lines;
+        }
+
+        /// <summary>
+        /// Whether the flyout menu is open; it closes where the shown page has no menu.
+        /// </summary>
+        private bool DrawerOpen()
+        {
+            if (!(application.MainPage is Shell shell) || !shell.FlyoutIsPresented)
+            {
+                return false;
+            }
+            if (FlyoutBehaviorOf(shownPage) == FlyoutBehavior.Flyout)
+            {
+                return true;
+            }
+            shell.SetValueFromRenderer(Shell.FlyoutIsPresentedProperty, false);
+            return false;
         }
 
         private void ShowWhole()

@@ -9,8 +9,7 @@ namespace SelraVia.Tests
         [Fact]
         public void ForgotPasswordSendsItToTheEmailOfAKnownUser()
         {
-            string folder = TestPhone.NewFolder();
-            TestPhone.SignedIn("hana", "Hana+&pass12", "7911123470", folder).Dispose();
+            string folder = TestPhone.VerifiedDevice("hana", "Hana+&pass12", "7911123470");
             using (var phone = TestPhone.Start(folder))
             {
                 phone.Expect("== LoginPage ==");
@@ -37,8 +36,7 @@ namespace SelraVia.Tests
         [Fact]
         public void ForgotUsernameSendsItForTheRightPassword()
         {
-            string folder = TestPhone.NewFolder();
-            TestPhone.SignedIn("ivan", "Ivan+&pass12", "7911123471", folder).Dispose();
+            string folder = TestPhone.VerifiedDevice("ivan", "Ivan+&pass12", "7911123471");
             using (var phone = TestPhone.Start(folder))
             {
                 phone.Expect("== LoginPage ==");

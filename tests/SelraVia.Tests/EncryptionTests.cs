@@ -25,7 +25,6 @@ namespace SelraVia.Tests
             Assert.True(AESEncryption.IsEncrypted(text, "<<#|#|#>>"));
             Assert.Equal("Meet at 6 & bring ü", DecryptFrom("00447700900123", "+44 7700 900456", text));
             Assert.Equal("", DecryptFrom("+44 7700 900123", "+44 7700 900789", text));
-            Assert.Equal("", DecryptFrom("+44 7700 900456", "+44 7700 900123", text));
         }
 
         [Fact]

@@ -96,8 +96,7 @@ namespace SelraVia.Tests
         [Fact]
         public void RestartShowsTheTabsOnlyAfterSignInWithRememberMe()
         {
-            string folder = TestPhone.NewFolder();
-            TestPhone.SignedIn("erin", "Erin+&pass12", "7911123460", folder).Dispose();
+            string folder = TestPhone.VerifiedDevice("erin", "Erin+&pass12", "7911123460");
             using (var phone = TestPhone.Start(folder))
             {
                 phone.Expect("== LoginPage ==");
@@ -132,8 +131,7 @@ namespace SelraVia.Tests
         [Fact]
         public void LoginPageShowsItsErrorsAndTheServiceAnswer()
         {
-            string folder = TestPhone.NewFolder();
-            TestPhone.SignedIn("frank", "Frank+&pass1", "7911123461", folder).Dispose();
+            string folder = TestPhone.VerifiedDevice("frank", "Frank+&pass1", "7911123461");
             using (var phone = TestPhone.Start(folder))
             {
                 phone.Expect("== LoginPage ==");

@@ -80,6 +80,17 @@ namespace SelraVia.Tests
             return phone;
         }
 
+        /// <summary>
+        /// The folder of a device where a new user has verified the number by code, without
+        /// Remember me, so that the app starts there on LoginPage.
+        /// </summary>
+        public static string VerifiedDevice(string username, string password, string number)
+        {
+            string folder = NewFolder();
+            SignedIn(username, password, number, folder).Dispose();
+            return folder;
+        }
+
         private static SignInServer.SignInServer StartServer()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
