@@ -1,5 +1,6 @@
 using System;
 using System.Net.Http;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace SelraVia.Tests
@@ -88,7 +89,7 @@ namespace SelraVia.Tests
         }
 
         [Fact]
-        public void ChangeEmailOpensTheServicePageOfThisUser()
+        public async Task ChangeEmailOpensTheServicePageOfThisUser()
         {
             using (var phone = TestPhone.SignedIn("kate", "Kate+&pass12", "7911123473"))
             {
@@ -99,7 +100,7 @@ namespace SelraVia.Tests
 
                 using (var client = new HttpClient())
                 {
-                    Assert.Contains("kate@example.com", client.GetStringAsync(url).Result);
+                    Assert.Contains("kate@example.com", await client.GetStringAsync(url));
                 }
             }
         }
