@@ -14,7 +14,7 @@ namespace SelraVia.Services
         /// <summary>
         /// Ends every text that Encrypt gives.
         /// </summary>
-        public const string Marker = "<<#|#|#>>";
+        private const string Marker = "<<#|#|#>>";
 
         public static byte[] aesKeyByte;
 
