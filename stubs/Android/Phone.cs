@@ -596,7 +596,7 @@ namespace Android.Emulator
         }
 
         /// <summary>
-        /// The tabs shown with the Shell's current page: its sections and their contents, where
+        /// The top tabs shown with the Shell's current page: the contents of its section, where
         /// there are several.
         /// </summary>
         private IEnumerable<(string Title, bool IsCurrent, Action Select)> Tabs()
@@ -605,15 +605,7 @@ namespace Android.Emulator
             {
                 yield break;
             }
-            ShellItem item = shell.CurrentItem;
-            if (item.Items.Count > 1)
-            {
-                foreach (ShellSection section in item.Items)
-                {
-                    yield return (section.Title, section == item.CurrentItem, () => item.CurrentItem = section);
-                }
-            }
-            ShellSection current = item.CurrentItem;
+            ShellSection current = shell.CurrentItem.CurrentItem;
             if (current.Items.Count > 1)
             {
                 foreach (ShellContent content in current.Items)
@@ -629,8 +621,7 @@ namespace Android.Emulator
             for (int index = 0; index < cells.Count; index++)
             {
                 Cell cell = cells[index];
-                View view = (cell as ViewCell)?.View;
-                string text = cell is TextCell textCell ? textCell.Text : string.Join(" ", Visible(view).OfType<Label>().Select(label => label.Text));
+                string text = string.Join(" ", Visible((cell as ViewCell)?.View).OfType<Label>().Select(label => label.Text));
                 yield return (text, index, cell);
             }
         }
