@@ -80,7 +80,7 @@ namespace SelraVia.Tests
         }
 
         [Fact]
-        public void CancelGoesBackToPhoneNumberPage()
+        public void CancelOrBackLeavesTheCodeScreenAndTheNextOneCountsDown()
         {
             TestPhone.AddAccount("dave", "Dave+&pass12");
             using (var phone = TestPhone.Start())
@@ -88,8 +88,16 @@ namespace SelraVia.Tests
                 phone.Expect("== PhoneNumberPage ==");
                 TestPhone.AskForCode(phone, "dave", "Dave+&pass12", "7911123459");
                 phone.Tap("Cancel verfication");
-
                 phone.Expect("== PhoneNumberPage ==");
+                TestPhone.AskForCode(phone, "dave", "Dave+&pass12", "7911123459");
+                phone.Back();
+                phone.Expect("== PhoneNumberPage ==");
+                phone.Elapse(TimeSpan.FromSeconds(60));
+                TestPhone.AskForCode(phone, "dave", "Dave+&pass12", "7911123459");
+                phone.Elapse(TimeSpan.FromSeconds(121));
+
+                phone.Expect("label: 00:00");
+                phone.Expect("button: Resend code" + Environment.NewLine);
             }
         }
 

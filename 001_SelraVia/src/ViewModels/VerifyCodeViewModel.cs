@@ -259,11 +259,9 @@ namespace SelraVia.ViewModels
         private readonly Action _callback;
 
         /// <summary>
-        /// This field is static, so every Timer instance shares one token source. A new Timer
-        /// replaces the token for all of them, and Stop on any instance cancels the current shared
-        /// one.
+        /// Each Timer has its own token source, so Stop cancels only this timer's countdown.
         /// </summary>
-        private static System.Threading.CancellationTokenSource _cancellationTokenSource;
+        private System.Threading.CancellationTokenSource _cancellationTokenSource;
         /// <summary>
         /// Timer constructor
         /// </summary>
