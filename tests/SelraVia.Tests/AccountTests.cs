@@ -77,6 +77,12 @@ namespace SelraVia.Tests
                 phone.Tap("Submit");
                 phone.Expect("label: The new password and confirm password do not match.");
                 phone.Type("Confirm Password", "Jane+&new123");
+                TestPhone.WhileTheServiceIsUnreachable(() =>
+                {
+                    phone.Tap("Submit");
+                    phone.Expect("alert: Server error: The server could not be reached, please contact support. [OK]");
+                    phone.Answer("OK");
+                });
                 phone.Tap("Submit");
                 phone.Expect("toast: Password changed successfully.");
                 phone.Expect("== LoginPage ==");

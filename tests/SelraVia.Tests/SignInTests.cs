@@ -149,6 +149,12 @@ namespace SelraVia.Tests
                 phone.Tap("Sign In");
                 phone.Expect("label: Password is required.");
                 phone.Type("Password", "Wrong+&pass1");
+                TestPhone.WhileTheServiceIsUnreachable(() =>
+                {
+                    phone.Tap("Sign In");
+                    phone.Expect("alert: The server could not be reached, please contact support. [OK]");
+                    phone.Answer("OK");
+                });
                 phone.Tap("Sign In");
 
                 phone.Expect("alert: Invalid username or password. [OK]");

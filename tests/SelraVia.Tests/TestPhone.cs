@@ -33,6 +33,22 @@ namespace SelraVia.Tests
             return phone;
         }
 
+        /// <summary>
+        /// Runs the steps while the app is pointed at a port where nothing listens.
+        /// </summary>
+        public static void WhileTheServiceIsUnreachable(Action steps)
+        {
+            Environment.SetEnvironmentVariable("SELRAVIA_SERVER", "http://127.0.0.1:1/");
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SELRAVIA_SERVER", Server);
+            }
+        }
+
         public static string NewFolder()
         {
             return Directory.CreateTempSubdirectory("selravia-device-").FullName;

@@ -127,7 +127,15 @@ namespace SelraVia.Services
             R03 = PermutationService.Permutation(R04, R03);
             R04 = PermutationService.Permutation(R04, R04);
 
-            string result = await GetAsync(UrlConstants.Login + $"R01={R01}&R02={R02}&R03={R03}&R04={R04}&R05={serverHash}");
+            string result;
+            try
+            {
+                result = await GetAsync(UrlConstants.Login + $"R01={R01}&R02={R02}&R03={R03}&R04={R04}&R05={serverHash}");
+            }
+            catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
+            {
+                result = "The server could not be reached, please contact support.";
+            }
             if (result != "success")
             {
                 User.ErrorMessage = result;

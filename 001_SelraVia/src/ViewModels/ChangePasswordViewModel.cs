@@ -154,8 +154,18 @@ namespace SelraVia.ViewModels
 
             string webAddress = $"R01={R01}&R02={R02}&R03={R03}&R04={R04}&R05={R05}&R06={serverHash}";
 
-            HttpResponseMessage response = await HttpClient.GetAsync(UrlConstants.ChangePassword + webAddress);
-            string errorMessage = await response.Content.ReadAsStringAsync();
+            HttpResponseMessage response;
+            string errorMessage;
+            try
+            {
+                response = await HttpClient.GetAsync(UrlConstants.ChangePassword + webAddress);
+                errorMessage = await response.Content.ReadAsStringAsync();
+            }
+            catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
+            {
+                await DialogService.DisplayAlertAsync("Server error", $"The server could not be reached, please contact support.", "OK");
+                return;
+            }
 
             if (string.IsNullOrWhiteSpace(errorMessage))
             {
