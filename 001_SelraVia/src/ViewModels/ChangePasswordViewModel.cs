@@ -106,6 +106,8 @@ namespace SelraVia.ViewModels
                 return;
             }
 
+            ContactHelper.RemoveWhitespace(ref newPassword);
+
             if (NewPassword.Length < 8)
             {
                 ErrorMessage = $"Minimum expected new password length is {8}.";
@@ -126,7 +128,6 @@ namespace SelraVia.ViewModels
 
             ContactHelper.RemoveWhitespace(ref userName);
             ContactHelper.RemoveWhitespace(ref currentPassword);
-            ContactHelper.RemoveWhitespace(ref newPassword);
             ContactHelper.RemoveWhitespace(ref confirmPassword);
 
             if (NewPassword != ConfirmPassword)

@@ -72,6 +72,7 @@ namespace SelraVia.ViewModels
                 if (!PermutationService.ComputeHashFunction(message, ref hostHash))
                 {
                     await DialogService.DisplayAlertAsync("", "Unexpected error occurred, please try again.", "Ok");
+                    return;
                 }
 
                 R03 = PermutationService.Permutation(R02, R03);

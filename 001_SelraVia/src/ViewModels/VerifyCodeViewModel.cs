@@ -98,12 +98,12 @@ namespace SelraVia.ViewModels
 
             OTPUtilities.Subscribe<string>(this, Events.SmsRecieved, async (code) =>
             {
-                // The pattern has no anchors, so a six-digit run inside a longer SMS matches. The
-                // whole message text, not just the match, is passed on as the code.
+                // The pattern has no anchors, so a six-digit run inside a longer SMS matches. Only
+                // the match is passed on as the code.
                 Regex regex = new Regex("[0-9]{6}");
                 if (regex.Match(code).Success)
                 {
-                    await VerifyCodeAsync(code);
+                    await VerifyCodeAsync(regex.Match(code).Value);
                 }
             });
         }
